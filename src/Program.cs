@@ -1,0 +1,15 @@
+namespace Semi_Welvidor_IP
+{
+    internal static class Program
+    {
+        /// <summary>
+        /// Windows Forms requires a single-threaded apartment on the UI thread.
+        /// </summary>
+        [STAThread]
+        static void Main()
+        {
+            ApplicationConfiguration.Initialize();
+            Application.Run(new Form1());
+        }
+    }
+}
