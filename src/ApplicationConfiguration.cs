@@ -12,7 +12,5 @@ internal static class ApplicationConfiguration
         System.Windows.Forms.Application.EnableVisualStyles();
         // Use GDI text rendering, not GDI+, for controls that support both.
         System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
-        // Scale by the system DPI read at startup.
-        System.Windows.Forms.Application.SetHighDpiMode(HighDpiMode.SystemAware);
     }
 }
