@@ -124,8 +124,8 @@ namespace Semi_Welvidor_IP
         }
 
         /// <summary>
-        /// File format: a line that splits into exactly two parts on '=' is a global setting.
-        /// Otherwise a line starting "EQUIPMENT:" is Name|IP|InverterGiro. Other lines are ignored.
+        /// File format: a line starting "EQUIPMENT:" is Name|IP|InverterGiro. Otherwise a line that
+        /// splits into exactly two parts on '=' is a global setting. Other lines are ignored.
         /// </summary>
         private void CarregarConfiguracao()
         {
@@ -141,14 +141,7 @@ namespace Semi_Welvidor_IP
                     foreach (var linha in linhas)
                     {
                         var dados = linha.Split('=');
-                        // The '=' test comes first, so a device line containing exactly one '=' is
-                        // stored as a global setting.
-                        if (dados.Length == 2)
-                        {
-                            // Configurações globais
-                            configs[dados[0]] = dados[1];
-                        }
-                        else if (linha.StartsWith("EQUIPMENT:"))
+                        if (linha.StartsWith("EQUIPMENT:"))
                         {
                             // Equipamentos
                             var equipmentData = linha.Substring(10).Split('|');
@@ -167,6 +160,11 @@ namespace Semi_Welvidor_IP
                                 };
                                 equipments.Add(equipment);
                             }
+                        }
+                        else if (dados.Length == 2)
+                        {
+                            // Configurações globais
+                            configs[dados[0]] = dados[1];
                         }
                     }
 
