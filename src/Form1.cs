@@ -399,10 +399,12 @@ namespace Semi_Welvidor_IP
                 if (equipments.Count > 1)
                 {
                     // After RemoveAt the following device takes the same index. Only when the last
-                    // one was removed does the index step back.
+                    // one was removed does the index step back. Globais follows it, so no command
+                    // goes to the removed device.
                     equipments.RemoveAt(currentEquipmentIndex);
                     if (currentEquipmentIndex >= equipments.Count)
                         currentEquipmentIndex = equipments.Count - 1;
+                    UpdateCurrentEquipment();
                     txtNome.Text = equipments[currentEquipmentIndex].Name;
                     txtIP.Text = equipments[currentEquipmentIndex].IP;
                     chkInverterGiro.Checked = equipments[currentEquipmentIndex].InverterGiro;

@@ -82,6 +82,25 @@ public class SettingsTests
     }
 
     [Fact]
+    public void RemoverThenCancelar_ReleasesTheDeviceLeft()
+    {
+        using var removed = new Device();
+        using var left = new Device();
+        using var form = Driver.Start($"EQUIPMENT:Portaria|{removed.Address}|False", $"EQUIPMENT:Garagem|{left.Address}|False");
+
+        Configure(form, (dialog, nome, ip, inverter) =>
+        {
+            Driver.Click(dialog, "Remover Equipamento");
+            Driver.Click(dialog, "Cancelar");
+        });
+        Driver.Click(form, "Liberar Entrada");
+
+        Assert.Contains("Sucesso", Driver.WaitForLog(form, "Sucesso"));
+        Assert.Empty(removed.Requests);
+        Assert.Single(left.Requests);
+    }
+
+    [Fact]
     public void NameWithEquals_IsStillADeviceAfterRestart()
     {
         using (var form = Driver.Start(Global, Portaria))
