@@ -82,7 +82,7 @@ namespace Semi_Welvidor_IP
             btnConfig.Click += ConfigurarIP_Click;
 
             // Liberar Entrada button
-            var btnReset = new Button
+            var btnEntrada = new Button
             {
                 Text = "Liberar Entrada",
                 Location = new Point(180, 20),
@@ -90,10 +90,10 @@ namespace Semi_Welvidor_IP
                 BackColor = Color.LightGreen,
                 Tag = "2"
             };
-            btnReset.Click += LiberarCatraca_Click;
+            btnEntrada.Click += LiberarCatraca_Click;
 
             // Liberar Saída button
-            var btnSairront = new Button
+            var btnSaida = new Button
             {
                 Text = "Liberar Saída",
                 Location = new Point(340, 20),
@@ -101,10 +101,10 @@ namespace Semi_Welvidor_IP
                 BackColor = Color.LightCoral,
                 Tag = "3"
             };
-            btnSairront.Click += LiberarCatraca_Click;
+            btnSaida.Click += LiberarCatraca_Click;
 
             // Liberar Ambos button
-            var btnSaida = new Button
+            var btnAmbos = new Button
             {
                 Text = "Liberar Ambos",
                 Location = new Point(500, 20),
@@ -112,12 +112,12 @@ namespace Semi_Welvidor_IP
                 BackColor = Color.LightBlue,
                 Tag = "1"
             };
-            btnSaida.Click += LiberarCatraca_Click;
+            btnAmbos.Click += LiberarCatraca_Click;
 
             buttonPanel.Controls.Add(btnConfig);
-            buttonPanel.Controls.Add(btnReset);
-            buttonPanel.Controls.Add(btnSairront);
+            buttonPanel.Controls.Add(btnEntrada);
             buttonPanel.Controls.Add(btnSaida);
+            buttonPanel.Controls.Add(btnAmbos);
 
             this.Controls.Add(txtLog); // Adicionar o TextBox de logs ao formulário
             this.Controls.Add(buttonPanel); // Adicionar o painel de botões ao formulário
